@@ -8,7 +8,7 @@ using Dpoch.SocketIO;
 
 public class Variables
 {
-    public string baseUrl = "http://games.example/fga/";
+    public string baseUrl = Environment.GetEnvironmentVariable("GAME_BASE_URL") ?? "http://games.example/fga/";
     public string userClient = "WebServiceModule/";
     public string APP_ID = "1";
     public string GAME_NAME = "STARBADSHAH01";
@@ -17,7 +17,7 @@ public class Variables
 
 public class GameSocket : MonoBehaviour
 {
-    public Dpoch.SocketIO.SocketIO socket = new Dpoch.SocketIO.SocketIO("ws://203.0.113.10:3018/socket.io/?EIO=4&transport=websocket",30000,300000);
+    public Dpoch.SocketIO.SocketIO socket = new Dpoch.SocketIO.SocketIO(Environment.GetEnvironmentVariable("GAME_SOCKET_URL") ?? "ws://203.0.113.10:3018/socket.io/?EIO=4&transport=websocket",30000,300000);
 
     public static GameSocket gameSocket;
 

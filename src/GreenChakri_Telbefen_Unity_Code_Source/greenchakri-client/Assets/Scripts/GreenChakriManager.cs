@@ -265,6 +265,7 @@ public class GreenChakriManager : MonoBehaviour
     {
         playGame += value;
         totalPlayText.text = playGame.ToString();
+        addInPlayedList(pred);
         addPlayedListForPlay(pred, value.ToString());
     }
 
