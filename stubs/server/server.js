@@ -8,6 +8,7 @@ const PORT = Number(process.env.PORT || 3018);
 const ROUND_SECONDS = Number(process.env.ROUND_SECONDS || 30);
 const GM_ID = '9';
 const ROOM = 'GreenChakri';
+const RESULT_PAUSE_SECONDS = 5;
 
 const players = seed.players;
 const winnings = Object.assign({}, seed.winnings); // unclaimed, by ur_id
@@ -18,6 +19,7 @@ const results = seed.results.map((n, i) => ({
 let bets = [];
 let slot = results.length + 1;
 let remain = ROUND_SECONDS;
+let pause = 0;
 let drawTime = clock(ROUND_SECONDS);
 
 function today() { return new Date().toISOString().slice(0, 10); }
@@ -96,7 +98,17 @@ function settle(resultNo, ex) {
   bets = bets.filter(b => b.slote_id !== String(slot));
 }
 
+// Each second a Timer; at 0 the result, then a pause while the wheel spins, then the next slot
 setInterval(() => {
+  if (pause > 0) {
+    pause -= 1;
+    if (pause > 0) return;
+    slot += 1;
+    remain = ROUND_SECONDS;
+    drawTime = clock(ROUND_SECONDS);
+    emit('GameStart', { roomId: ROOM, slote_id: String(slot), draw_date: today(), draw_time: drawTime });
+    return;
+  }
   remain -= 1;
   emit('Timer', { roomId: ROOM, sec: String(remain), slote_id: String(slot), draw_date: today(), draw_time: drawTime });
   if (remain > 0) return;
@@ -107,10 +119,7 @@ setInterval(() => {
   settle(resultNo, ex);
   emit('GameEnd', { roomId: ROOM, data: 'end', slote_id: String(slot) });
   emit('GameResult', { roomId: ROOM, result_no: String(resultNo), ex });
-  slot += 1;
-  remain = ROUND_SECONDS;
-  drawTime = clock(ROUND_SECONDS);
-  emit('GameStart', { roomId: ROOM, slote_id: String(slot), draw_date: today(), draw_time: drawTime });
+  pause = RESULT_PAUSE_SECONDS;
 }, 1000);
 
 server.listen(PORT, '127.0.0.1', () => console.log(`Green Chakri server stand-in on 127.0.0.1:${PORT}, rounds of ${ROUND_SECONDS} s`));
