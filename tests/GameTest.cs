@@ -147,6 +147,17 @@ public abstract class GameTest : IDisposable
         Until(() => Shown("gameIdText") != null);
     }
 
+    // The lobby sends status 0 when paused, the game when it loses focus; both when quitting
+    protected void AssertPauseAndQuitSendStatusZero()
+    {
+        Until(() => Status("1001") == "1");
+        Do("pause");
+        Until(() => Status("1001") == "0");
+        server.Post("userInfoUpdate", "ur_id", "1", "user_status", "1");
+        Do("quit");
+        Until(() => Status("1001") == "0");
+    }
+
     // Waits for a round with two seconds of betting or more left
     protected static void UntilBetting() => Until(() => int.TryParse(Shown("timerText"), out int sec) && sec >= 12);
 }

@@ -64,12 +64,7 @@ public class LobbyTests : GameTest
     public void PauseAndQuitSendStatusZero()
     {
         OpenLobby("1001");
-        Until(() => Status("1001") == "1");
-        Do("pause");
-        Until(() => Status("1001") == "0");
-        server.Post("userInfoUpdate", "ur_id", "1", "user_status", "1");
-        Do("quit");
-        Until(() => Status("1001") == "0");
+        AssertPauseAndQuitSendStatusZero();
     }
 
     [Fact]
