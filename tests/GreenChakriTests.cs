@@ -111,8 +111,9 @@ public class GreenChakriTests : GameTest
         int number = int.Parse((string)result["result_no"]);
         Assert.Equal(number == 0 ? "<wheel>" : "<wheel> " + 36 * number + "deg", Shown("SpinObj"));
         Assert.Contains("Sound: sound4", Log.Substring(mark));
-        Until(() => Shown("resultHolders/ResBox(Clone)/resText") == number.ToString() && Shown("btnInfo") == "<button>");
         string ex = (string)result["ex"];
+        Assert.Equal(ex == "2" ? "<twoEx>" : ex == "4" ? "<fourEx>" : "<oneEx>", Shown("gameSpinBonusImage"));
+        Until(() => Shown("resultHolders/ResBox(Clone)/resText") == number.ToString() && Shown("btnInfo") == "<button>");
         int win = 90 + 18 * (ex == "" ? 1 : int.Parse(ex));
         Until(() => Shown("totalWinText") == win.ToString());
         Assert.Equal(win.ToString(), (string)server.Post("checkWin", "ur_id", "1")["code"]);
@@ -153,14 +154,16 @@ public class GreenChakriTests : GameTest
         var other = new Dpoch.SocketIO.SocketIO($"ws://127.0.0.1:{server.port}/socket.io/?EIO=4&transport=websocket", 30000, 300000);
         other.Connect();
         other.Emit("joinRoom", JObject.Parse("{\"roomId\":\"GreenChakri\",\"message\":\"join\"}"));
-        foreach (string device in new[] { SystemInfo.deviceUniqueIdentifier, "another-device" })
+        void NewLogin(string device)
         {
-            string login = JsonConvert.SerializeObject(new Response { code = "1001", message = device });
-            other.Emit("NewLogin", JObject.FromObject(new RoomData { roomId = "GreenChakri", message = login }));
-            Until(() => server.Printed("NewLogin") && server.Printed(device));
-            Wait(0.5);
+            var login = new RoomData { roomId = "GreenChakri", message = JsonConvert.SerializeObject(new Response { code = "1001", message = device }) };
+            other.Emit("NewLogin", JObject.FromObject(login));
+            Until(() => server.Printed("NewLogin " + JsonConvert.SerializeObject(login)));
         }
-        Assert.True(server.Printed(SystemInfo.deviceUniqueIdentifier));
+        NewLogin(SystemInfo.deviceUniqueIdentifier);
+        Wait(1);
+        Assert.Equal("GreenChakri", Scene);
+        NewLogin("another-device");
         UntilScene("Login", 3);
         Assert.Null(new LocalStorage().getUsers());
     }
