@@ -8,7 +8,7 @@ using TMPro;
 
 public static class Scenes
 {
-    public static readonly int[] chipValues = { 2, 5, 10, 50, 100, 500, 1000 };
+    static readonly int[] chipValues = { 2, 5, 10, 50, 100, 500, 1000 };
 
     public static void Register()
     {
