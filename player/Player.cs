@@ -115,13 +115,13 @@ public static class Player
         return true;
     }
 
-    public static GameObject Find(string name) => Active().FirstOrDefault(o => o.Item1.name == name).Item1;
+    public static GameObject Find(string name) => PlayerLoop.ActiveObjects().FirstOrDefault(o => o.Item1.name == name).Item1;
 
     // The scene's name and its active objects that show something
     public static string ScreenText()
     {
         var screen = new StringBuilder("== " + SceneManager.GetActiveScene().name + " ==\n");
-        foreach (var (gameObject, path) in Active())
+        foreach (var (gameObject, path) in PlayerLoop.ActiveObjects())
         {
             var shown = gameObject.GetComponents<TMP_Text>().Where(t => t.text != "").Select(t => t.text)
                 .Concat(gameObject.GetComponents<Image>().Where(i => i.sprite != null).Select(i => "<" + i.sprite.name + ">"))
@@ -133,17 +133,5 @@ public static class Player
             screen.Append(path).Append(": ").AppendLine(string.Join(" ", shown));
         }
         return screen.ToString();
-    }
-
-    static System.Collections.Generic.IEnumerable<(GameObject, string)> Active() =>
-        PlayerLoop.rootObjects.SelectMany(root => Walk(root, root.name));
-
-    static System.Collections.Generic.IEnumerable<(GameObject, string)> Walk(GameObject gameObject, string path)
-    {
-        if (!gameObject.activeSelf) yield break;
-        yield return (gameObject, path);
-        foreach (Transform child in PlayerLoop.Children(gameObject.transform))
-            foreach (var shown in Walk(child.gameObject, path + "/" + child.gameObject.name))
-                yield return shown;
     }
 }

@@ -19,7 +19,6 @@ namespace Dpoch.SocketIO
 
     public class SocketIOEvent
     {
-        public string Name { get; internal set; }
         // The event's JSON arguments
         public JArray Data { get; internal set; }
     }
@@ -71,7 +70,7 @@ namespace Dpoch.SocketIO
             {
                 var data = JArray.Parse(ctx.RawText); // ["name", arguments...]
                 data.RemoveAt(0);
-                Post(() => callback(new SocketIOEvent { Name = name, Data = data }));
+                Post(() => callback(new SocketIOEvent { Data = data }));
                 return System.Threading.Tasks.Task.CompletedTask;
             });
         }

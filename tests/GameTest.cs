@@ -119,8 +119,7 @@ public abstract class GameTest : IDisposable
     }
 
     // What the screen shows at an object's path, or null
-    protected static string Shown(string path) => Player.ScreenText().Split('\n')
-        .Where(line => line.StartsWith(path + ": ")).Select(line => line.Substring(path.Length + 2)).FirstOrDefault();
+    protected static string Shown(string path) => ShownAll(path).FirstOrDefault();
 
     protected static IEnumerable<string> ShownAll(string path) => Player.ScreenText().Split('\n')
         .Where(line => line.StartsWith(path + ": ")).Select(line => line.Substring(path.Length + 2));

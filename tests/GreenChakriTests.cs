@@ -18,7 +18,7 @@ public class GreenChakriTests : GameTest
         Assert.Equal(new[] { "1x", "1x", "1x", "1x", "2x", "1x", "1x", "4x", "1x", "1x" }, ShownAll("resultHolders/ResBox(Clone)/rexEx"));
         Assert.Equal("<wheel> 72deg", Shown("SpinObj"));
         Assert.NotNull(Shown("chip2/glow"));
-        Assert.Single(Player.ScreenText().Split('\n').Where(line => line.Contains("/glow")));
+        Assert.Single(Player.ScreenText().Split('\n'), line => line.Contains("/glow"));
         Assert.True(server.Printed("joinRoom {\"roomId\":\"GreenChakri\""));
     }
 

@@ -32,12 +32,19 @@ namespace UnityEngine
             GameObject clone = Copy(original, map);
             clone.name = original.name + "(Clone)";
             foreach (Component c in map.Values.OfType<Component>())
-                for (Type t = c.GetType(); t != typeof(Component); t = t.BaseType)
-                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (f.GetValue(c) is Object o && map.TryGetValue(o, out Object copy))
-                            f.SetValue(c, copy);
+                foreach (FieldInfo f in ComponentFields(c.GetType()))
+                    if (f.GetValue(c) is Object o && map.TryGetValue(o, out Object copy))
+                        f.SetValue(c, copy);
             clone.transform.SetParent(parent);
             return clone;
+        }
+
+        // The fields that a component's own classes declare
+        internal static IEnumerable<FieldInfo> ComponentFields(Type type)
+        {
+            for (Type t = type; t != typeof(Component); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    yield return f;
         }
 
         static GameObject Copy(GameObject original, Dictionary<Object, Object> map)
@@ -84,13 +91,12 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component, new()
         {
             var c = new T { gameObject = this, name = name };
-            for (Type t = typeof(T); t != typeof(Component); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && f.GetValue(c) == null)
-                    {
-                        if (f.FieldType == typeof(string)) f.SetValue(c, "");
-                        else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
-                    }
+            foreach (FieldInfo f in ComponentFields(typeof(T)))
+                if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && f.GetValue(c) == null)
+                {
+                    if (f.FieldType == typeof(string)) f.SetValue(c, "");
+                    else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
+                }
             components.Add(c);
             return c;
         }
@@ -268,7 +274,7 @@ namespace UnityEngine
     {
         // The device's connectivity: the player switches it off and on
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static void Quit() => PlayerLoop.quitRequested = true;
+        public static void Quit() => PlayerLoop.isQuitRequested = true;
     }
 
     public static class SystemInfo
@@ -351,14 +357,11 @@ namespace UnityEngine
         internal static List<GameObject> roots = new List<GameObject>();
         internal static List<Coroutine> coroutines = new List<Coroutine>();
         internal static List<Object> destroyQueue = new List<Object>();
-        internal static bool quitRequested;
         static readonly FrameSynchronizationContext context = new FrameSynchronizationContext();
         static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
 
-        public static bool isQuitRequested => quitRequested;
-        public static IEnumerable<GameObject> rootObjects => roots.ToList();
-        public static IEnumerable<Transform> Children(Transform t) => t.children.ToList();
+        public static bool isQuitRequested { get; internal set; }
         public static void KeyDown(KeyCode key) => Input.down.Add(key);
 
         public static void Step()
@@ -393,12 +396,15 @@ namespace UnityEngine
             foreach (GameObject root in roots.ToList()) Remove(root);
         }
 
-        static IEnumerable<MonoBehaviour> Behaviours() => roots.ToList().SelectMany(Walk);
+        static IEnumerable<MonoBehaviour> Behaviours() => ActiveObjects().SelectMany(o => o.Item1.components.OfType<MonoBehaviour>());
 
-        static IEnumerable<MonoBehaviour> Walk(GameObject g)
+        // The scene's active objects in tree order, each with its path from the root
+        public static IEnumerable<(GameObject, string)> ActiveObjects() => roots.ToList().SelectMany(root => Walk(root, root.name));
+
+        static IEnumerable<(GameObject, string)> Walk(GameObject g, string path)
         {
-            if (!g.activeSelf || g.destroyed) return Enumerable.Empty<MonoBehaviour>();
-            return g.components.OfType<MonoBehaviour>().Concat(g.transform.children.ToList().SelectMany(c => Walk(c.gameObject)));
+            if (!g.activeSelf || g.destroyed) return Enumerable.Empty<(GameObject, string)>();
+            return new[] { (g, path) }.Concat(g.transform.children.ToList().SelectMany(c => Walk(c.gameObject, path + "/" + c.gameObject.name)));
         }
 
         static void Send(MonoBehaviour b, string message, params object[] args)
