@@ -104,12 +104,16 @@ public static class Player
                 PlayerLoop.Broadcast("OnApplicationFocus", false);
                 PlayerLoop.Broadcast("OnApplicationPause", true);
                 break;
+            case "resume":
+                PlayerLoop.Broadcast("OnApplicationFocus", true);
+                PlayerLoop.Broadcast("OnApplicationPause", false);
+                break;
             case "quit":
                 PlayerLoop.Broadcast("OnApplicationQuit");
                 for (float end = Time.time + 1; Time.time < end; Thread.Sleep(15)) PlayerLoop.Step();
                 return false;
             default:
-                Console.WriteLine("Commands: click NAME, rclick NAME, key DIGIT, wait SECONDS, net off|on, pause, quit");
+                Console.WriteLine("Commands: click NAME, rclick NAME, key DIGIT, wait SECONDS, net off|on, pause, resume, quit");
                 break;
         }
         return true;

@@ -83,6 +83,11 @@ namespace Dpoch.SocketIO
             });
         }
 
+        public void Close()
+        {
+            client.DisconnectAsync();
+        }
+
         // Sent once the connection opens
         public void Emit(string name, object data)
         {

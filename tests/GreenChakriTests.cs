@@ -128,6 +128,7 @@ public class GreenChakriTests : GameTest
         Until(() => Shown("totalWinText") == "90");
         Do("click btnClaim");
         Until(() => Shown("totalWinText") == "0" && Shown("balanceText") == "100090");
+        Assert.True(server.Printed("drawClaimAll/ {\"gm_id\":\"9\",\"ur_id\":\"1\"}"));
     }
 
     [Fact]
@@ -137,6 +138,7 @@ public class GreenChakriTests : GameTest
         Do("click btnClose");
         UntilScene("Dashboard", 3);
         Until(() => server.Printed("leaveRoom {\"roomId\":\"GreenChakri\""));
+        Until(() => server.Printed("disconnect "), 3);
     }
 
     [Fact]

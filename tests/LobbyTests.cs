@@ -61,10 +61,12 @@ public class LobbyTests : GameTest
     }
 
     [Fact]
-    public void PauseAndQuitSendStatusZero()
+    public void PauseAndQuitSendStatusZeroAndResumeOne()
     {
         OpenLobby("1001");
         AssertPauseAndQuitSendStatusZero();
+        Do("resume");
+        Until(() => Status("1001") == "1");
     }
 
     [Fact]

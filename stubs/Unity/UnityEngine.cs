@@ -434,6 +434,7 @@ namespace UnityEngine
             {
                 foreach (Transform child in g.transform.children.ToList()) Remove(child.gameObject);
                 if (g.transform.parent != null) g.transform.parent.children.Remove(g.transform); else roots.Remove(g);
+                foreach (MonoBehaviour b in g.components.OfType<MonoBehaviour>().Where(b => b.awoken)) Send(b, "OnDestroy");
                 foreach (Component c in g.components) c.destroyed = true;
             }
             else if (o is Component c) c.gameObject.components.Remove(c);

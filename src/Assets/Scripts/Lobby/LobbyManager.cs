@@ -288,7 +288,7 @@ public class LobbyManager : MonoBehaviour
 
     private void OnApplicationPause(bool pauseStatus)
     {
-        StartCoroutine(userInfoUpdate("0", "Application Pause"));
+        StartCoroutine(userInfoUpdate(pauseStatus ? "0" : "1", "Application Pause"));
     }
 
 

@@ -177,6 +177,11 @@ public class GameSocket : MonoBehaviour
 
     }
 
+    private void OnDestroy()
+    {
+        socket.Close();
+    }
+
     public void EmitData(string events,object data){
         socket.Emit(events, data);
         print("Event is:-"+events+" data is:-"+data);

@@ -142,7 +142,11 @@ public class GNumberButton : MonoBehaviour, IPointerClickHandler, IPointerEnterH
             {
                 int tmpPoint = GreenChakriManager.gm.point;
 
-                if (tmpPoint >= val)
+                if (playValue + val > 5000)
+                {
+                    GreenChakriManager.gm.betInfoText.text = "Bet Limit Over";
+                }
+                else if (tmpPoint >= val)
                 {
                     playValue += val;
                     playValueText.text = "" + playValue;
@@ -165,7 +169,11 @@ public class GNumberButton : MonoBehaviour, IPointerClickHandler, IPointerEnterH
             {
                 int tmpPoint = GreenChakriManager.gm.point;
 
-                if (tmpPoint >= val)
+                if (playValue + val > 5000)
+                {
+                    GreenChakriManager.gm.betInfoText.text = "Bet Limit Over";
+                }
+                else if (tmpPoint >= val)
                 {
                     playValue += val;
                     playValueText.text = "" + playValue;

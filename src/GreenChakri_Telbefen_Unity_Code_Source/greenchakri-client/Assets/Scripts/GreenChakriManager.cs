@@ -606,6 +606,7 @@ public class GreenChakriManager : MonoBehaviour
     {
 
         PlayerModel user = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", user.ur_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
@@ -685,6 +686,7 @@ public class GreenChakriManager : MonoBehaviour
 
         PlayerModel user = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", user.userid);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
@@ -710,6 +712,7 @@ public class GreenChakriManager : MonoBehaviour
 
         PlayerModel user = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", user.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slot_id", slote_id);
@@ -741,6 +744,7 @@ public class GreenChakriManager : MonoBehaviour
 
     IEnumerator getStopTimers()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getStopTimerSec/", wWWForm);
@@ -761,6 +765,7 @@ public class GreenChakriManager : MonoBehaviour
         isGameStart = false;
         betInfoText.text = "Please Wait For Bet Submit";
         var playData = JsonConvert.SerializeObject(playedGameList.ToArray());
+        wWWForm = new WWWForm();
         wWWForm.AddField("playData", playData);
         print(variables.baseUrl + variables.userClient + "playGameNows/");
         
@@ -804,6 +809,7 @@ public class GreenChakriManager : MonoBehaviour
 
         PlayerModel user = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", user.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", slote_id);
@@ -828,6 +834,7 @@ public class GreenChakriManager : MonoBehaviour
 
         PlayerModel user = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", user.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slot_id", slote_id);
@@ -853,6 +860,7 @@ public class GreenChakriManager : MonoBehaviour
 
     IEnumerator getResults()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("record", "10");
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getResults/", wWWForm);
@@ -904,6 +912,7 @@ public class GreenChakriManager : MonoBehaviour
         PlayerModel user = localStorage.getUsers();
 
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", user.ur_id);
         wWWForm.AddField("device_name", "Android");
         wWWForm.AddField("user_status", status);
@@ -928,6 +937,11 @@ public class GreenChakriManager : MonoBehaviour
         {
             StartCoroutine(userInfoUpdate("0"));
         }
+    }
+
+    private void OnDestroy()
+    {
+        gameSocketf.socket.Close();
     }
     public void logOut(string message)
     {
@@ -982,6 +996,7 @@ public class GreenChakriManager : MonoBehaviour
         PlayerModel user = localStorage.getUsers();
 
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", user.userid);
         wWWForm.AddField("device_id", SystemInfo.deviceUniqueIdentifier);
 
@@ -1078,6 +1093,7 @@ public class GreenChakriManager : MonoBehaviour
     public Coroutine getDrawTimeRutine;
      IEnumerator getDrawTime()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
@@ -1136,6 +1152,7 @@ public class GreenChakriManager : MonoBehaviour
 
         PlayerModel user = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", user.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", slote_id);
