@@ -884,15 +884,15 @@ public class GreenChakriManager : MonoBehaviour
                     if (!isLastRecordUpdate)
                     {
                         isLastRecordUpdate = true;
-                        var getinfo = getLastAngle(int.Parse(gameResultsModel.gameResultData[i].result_no));
+                        var lastAngle = getLastAngle(int.Parse(gameResultsModel.gameResultData[i].result_no));
 
-                        SpinObj.transform.DORotate(new Vector3(0, 0, float.Parse(getinfo)), 0f, RotateMode.Fast);
+                        SpinObj.transform.DORotate(new Vector3(0, 0, float.Parse(lastAngle)), 0f, RotateMode.Fast);
                     }
                 }
                 if (i <= 9)
                 {
-                    var a = Instantiate(ResBox, resultHolders.transform);
-                    a.transform.GetComponent<GreenResBox>().setResultBox(gameResultsModel.gameResultData[i].result_no, gameResultsModel.gameResultData[i].ex);
+                    var resBox = Instantiate(ResBox, resultHolders.transform);
+                    resBox.transform.GetComponent<GreenResBox>().setResultBox(gameResultsModel.gameResultData[i].result_no, gameResultsModel.gameResultData[i].ex);
                     print("Result Ex: " + gameResultsModel.gameResultData[i].ex);
                 }
             }
@@ -946,9 +946,9 @@ public class GreenChakriManager : MonoBehaviour
     public void logOut(string message)
     {
         Response response = JsonUtility.FromJson<Response>(message);
-        string a1 = localStorage.getUsers().userid;
-        string a2 = SystemInfo.deviceUniqueIdentifier;
-        if (a1 == response.code && a2 != response.message)
+        string userid = localStorage.getUsers().userid;
+        string deviceUniqueID = SystemInfo.deviceUniqueIdentifier;
+        if (userid == response.code && deviceUniqueID != response.message)
         {
             localStorage.logOut();
             SceneManager.LoadScene("Login");
@@ -969,14 +969,14 @@ public class GreenChakriManager : MonoBehaviour
     IEnumerator sendMessage()
     {
         yield return new WaitForSeconds(10f);
-        var a = SystemInfo.deviceUniqueIdentifier;
+        var deviceUniqueID = SystemInfo.deviceUniqueIdentifier;
         Response response = new Response();
         response.code = "123456";
-        response.message = a;
-        var t = JsonConvert.SerializeObject(response);
+        response.message = deviceUniqueID;
+        var res = JsonConvert.SerializeObject(response);
         RoomData roomData = new RoomData();
         roomData.roomId = variables.GAME_NAME;
-        roomData.message = t;
+        roomData.message = res;
         var jsonObjectMessage = JsonConvert.SerializeObject(roomData);
         var jsonObject = JsonConvert.DeserializeObject(jsonObjectMessage);
         gameSocketf.EmitData("NewLogin", jsonObject);
