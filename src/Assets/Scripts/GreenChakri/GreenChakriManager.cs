@@ -144,7 +144,7 @@ public class GreenChakriManager : MonoBehaviour
         screenSizeHeight = Display.main.systemHeight;
         print("Height:" + screenSizeHeight.ToString() + " Widh:" + screenSizeWidth.ToString());
 
-        InvokeRepeating("FunctionToCall", 0f, 7f);
+        InvokeRepeating("startCheckUserExist", 0f, 7f);
     }
 
     public GameObject BGS;
@@ -983,7 +983,7 @@ public class GreenChakriManager : MonoBehaviour
 
     }
 
-    void FunctionToCall()
+    void startCheckUserExist()
     {
         Debug.Log("Function called!");
         StartCoroutine(checkUserExist());

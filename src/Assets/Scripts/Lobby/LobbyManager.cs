@@ -90,7 +90,7 @@ public class LobbyManager : MonoBehaviour
         btnLogout.onClick.AddListener(logoutClicked);
         btnGreenChakri.onClick.AddListener(btnGreenChakriClicked);
 
-        InvokeRepeating("FunctionToCall", 0.0f, 7f);
+        InvokeRepeating("startCheckUserExist", 0.0f, 7f);
 
         StartCoroutine(getUserInfo());
 
@@ -330,7 +330,7 @@ public class LobbyManager : MonoBehaviour
     }
 
 
-    void FunctionToCall()
+    void startCheckUserExist()
     {
         Debug.Log("Function called!");
         StartCoroutine(checkUserExist());
